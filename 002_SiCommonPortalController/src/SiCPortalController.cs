@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.Threading.Tasks;
 using SiCommonPortalController.OwnStepMenuItems;
 using SiCommonPortalInterface;
-using SiControls;
 using System.Windows.Threading;
 
 namespace SiCommonPortalController
@@ -510,7 +509,7 @@ public void DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage message, stri
             if (inlabClient != null)
             {
                 DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage.LoadModel, inlabClient.PortalClientId, fileName, orderNumber);
-                OnPassVisibilityToClient(SiEPortalVisibilityMode.Active, SiEPortalClientType.Template);
+                PassVisibilityToClient(SiEPortalVisibilityMode.Active, SiEPortalClientType.Template);
             }
             else
             {
@@ -530,11 +529,11 @@ public void DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage message, stri
                 switch (visibility)
                 {
                     case SiCommonPortalInterface.SiEPortalVisibilityMode.Active:
-                        OnPassVisibilityToClient(SiEPortalVisibilityMode.Background, SiEPortalClientType.Template);
+                        PassVisibilityToClient(SiEPortalVisibilityMode.Background, SiEPortalClientType.Template);
                         DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage.Preview3DModel, inlabClient.PortalClientId, string.Empty);
                         break;
                     case SiCommonPortalInterface.SiEPortalVisibilityMode.Background:
-                        OnPassVisibilityToClient(SiEPortalVisibilityMode.Active, SiEPortalClientType.Template);
+                        PassVisibilityToClient(SiEPortalVisibilityMode.Active, SiEPortalClientType.Template);
                         DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage.Restore3DModel, inlabClient.PortalClientId, fileNameRestoration);
                         break;
                     default:
