@@ -45,17 +45,17 @@ namespace PortalHost
         /// </summary>
         private class HostSynchronizationContext : SynchronizationContext
         {
-            private readonly BlockingCollection<Action> posted = new BlockingCollection<Action>();
+            private readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
 
             public override void Post(SendOrPostCallback callback, object state)
             {
-                posted.Add(() => callback(state));
+                posted.Enqueue(() => callback(state));
             }
 
             public void RunPosted()
             {
                 Action action;
-                while (posted.TryTake(out action))
+                while (posted.TryDequeue(out action))
                     action();
             }
         }
