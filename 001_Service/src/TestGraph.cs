@@ -459,7 +459,7 @@ namespace Service
           string csButtonToolTipName = "ToolTip_For_Point_" + iMessPoint;
           PictureBox mButton;
           // Boxes are looked up by name, so repeated redraws reuse one box per point number
-          // instead of adding new controls. The tooltip text is set only when a box is created.
+          // instead of adding new controls. The tooltip text is set again on every redraw.
           if (Controls.ContainsKey(csButtonToolTipName))
           {
               int iIndex = Controls.IndexOfKey(csButtonToolTipName);
@@ -481,10 +481,10 @@ namespace Service
 
               Color tcColor = Color.Transparent;
               mButton.BackColor = tcColor;
-
-              string ctooltextFormat = "  TestNr: " + iMessPoint + ", Messwert: " + string.Format("{0:0.000}", val);
-              m_ToolTip.SetToolTip(mButton, ctooltextFormat);
           }
+
+          string ctooltextFormat = "  TestNr: " + iMessPoint + ", Messwert: " + string.Format("{0:0.000}", val);
+          m_ToolTip.SetToolTip(mButton, ctooltextFormat);
 
           Point point = new Point(x, y);
           mButton.Location = point;

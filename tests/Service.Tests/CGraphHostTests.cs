@@ -81,6 +81,7 @@ namespace Service.Tests
 
             Assert.Equal(4, Boxes.Length);
             Assert.Equal(new[] { true, true, false, false }, Boxes.Select(box => box.Visible));
+            Assert.Equal("  TestNr: 1, Messwert: " + string.Format("{0:0.000}", 3.0), toolTip.GetToolTip(Boxes[0]));
         }
 
         [Fact]
