@@ -92,8 +92,11 @@ namespace Service
        {
            if (disposing)
            {
-               // Removes the temp bitmap file when the control is disposed.
+               // Removes the temp bitmap file and releases the tooltip and brushes when the control is disposed.
                DeleteBitmap();
+               m_ToolTip.Dispose();
+               foreach (Brush brush in m_bBrushes)
+                   brush.Dispose();
            }
 
            base.Dispose(disposing);
@@ -188,11 +191,12 @@ namespace Service
 
           try
           {
-              // Save errors are ignored, and the name is returned even if nothing was written.
               bm.Save(m_BitmapName);
           }
           catch (Exception)
           {
+              // A failed save is passed on, so the caller never loads an empty file.
+              throw;
           }
 
           return m_BitmapName;
@@ -446,9 +450,12 @@ namespace Service
 
                   iRadius += lDiff;
               }
+              sgPen.Dispose();
           }
 
           string sFileName = SaveBitmap(bm);
+          g.Dispose();
+          bm.Dispose();
 
           return sFileName;
        }
@@ -499,6 +506,8 @@ namespace Service
            Font FontText = new Font("Arial", iSizeText);
            SolidBrush drawBrush = new SolidBrush(Color.Black);
            g.DrawString(drawString, FontText, drawBrush, xPos, yPos);
+           FontText.Dispose();
+           drawBrush.Dispose();
        }
 
        /*************************************************************
@@ -564,7 +573,7 @@ namespace Service
                MyTable.RowStyles.Add(new RowStyle(SizeType.Percent, label_height));
 
                CServiceTestGraph MyTG = new CServiceTestGraph();
-               MyLabel.Name = "Graph" + i;
+               MyTG.Name = "Graph" + i;
                MyTG.Dock = DockStyle.Fill;
                MyTG.SetClickDelegate(clickEventHandler_ToolTipButton);
 
