@@ -140,8 +140,9 @@ namespace SiCommonPortalController
 
         /// <summary>
         /// On a version mismatch, a missing client or a failed initialization, the assembly manager
-        /// is dropped and the downloaded assembly file is deleted. A second attempt then runs with
-        /// checkForUpdate false, which forces m_bUpdateForbidden, so there is one retry at most.
+        /// and the failed client entry are dropped and the downloaded assembly file is deleted. A
+        /// second attempt then runs with checkForUpdate false, which forces m_bUpdateForbidden, so
+        /// there is one retry at most.
         /// </summary>
         public SiEPortalControlMessage Initialize(SiCPortalControlData controlData, SiCPortalEnvironmentData environmentData, object guiContainer)
         {
@@ -156,6 +157,8 @@ namespace SiCommonPortalController
                     AssemblyController.UsedAssembly = null;
                     AssemblyController = null;
                 }
+                // An entry that never finished its Initialize is dropped, so the retry loads the client again.
+                portalClientList.RemoveAll(clientData => clientData.ControlData == null && clientData.ClientType == ConvertClientModeToType(controlData.m_infoConfigGui.m_ePortalClientModus));
 
                 // The path is built with a literal backslash rather than Path.Combine, so
                 // m_sDownloadFolderAssembly must not end in a separator.
