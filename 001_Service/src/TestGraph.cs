@@ -59,16 +59,11 @@ namespace Service
 
        public void UpdateDialog()
        {
-          double[] valsY;
-          double[] valsRanges;
-
           Size bmSize = this.Size;
-          valsRanges = m_LimitsYBad;
-          valsY = m_LimitsYGood;
 
           // Index 0 is taken as the lower limit and index 1 as the upper. SetLimits must have been
           // called with arrays of at least two elements, or this throws.
-          string sFileName = GenerateTestGraphic(bmSize, valsY[0], valsY[1], valsRanges[0], valsRanges[1], m_valsY);
+          string sFileName = GenerateTestGraphic(bmSize, m_LimitsYGood[0], m_LimitsYGood[1], m_LimitsYBad[0], m_LimitsYBad[1], m_valsY);
 
           this.BackgroundImage = Image.FromFile(sFileName);
        }
@@ -139,7 +134,6 @@ namespace Service
            this.Name = "TestGraph";
            this.Size = new System.Drawing.Size(310, 150);
            this.ResumeLayout(false);
-           return;
        }
 
        protected void DeleteBitmap()
@@ -154,12 +148,7 @@ namespace Service
                 {
                     // Image.FromFile keeps the file open, so the image must be disposed and
                     // detached before File.Delete can remove the file.
-                    Image imageControl = this.BackgroundImage;
-                    IDisposable dispImage = imageControl;
-                    if (imageControl != null)
-                    {
-                        dispImage.Dispose();
-                    }
+                    this.BackgroundImage.Dispose();
                     this.BackgroundImage = null;
                 }
                 File.Delete(m_BitmapName);
@@ -234,17 +223,12 @@ namespace Service
        {
           if (valsY != null)
           {
-              int iValCnt = valsY.Length;
-              if (iValCnt != 0)
+              if (valsY.Length != 0)
               {
                   double dVal;
-                  int iMinMaxPos;
-                  int i, iCntValue;
+                  int iMinMaxPos = 0;
 
-                  iMinMaxPos = 0;
-                  i = iMinMaxPos;
-                  iCntValue = iValCnt;
-                  while (i < iCntValue)
+                  for (int i = 0; i < valsY.Length; i++)
                   {
                       dVal = valsY[i];
                       //wird zurzeit die Max. bzw. Min. Position bestimmt
@@ -258,8 +242,6 @@ namespace Service
                           if (dVal < valsY[iMinMaxPos])
                               iMinMaxPos = i;
                       }
-                      i++;
-                      iCntValue = valsY.Length;
                   }
 
                   return valsY[iMinMaxPos];
@@ -311,7 +293,7 @@ namespace Service
           if (vals != null && vals.Length > 0)
           {
               double dOverAllmaxVal, dOverAllminVal;
-              Brush Brush = null;
+              Brush brushPoint = null;
 
               double minVal;
               double maxVal;
@@ -323,13 +305,11 @@ namespace Service
               int iyPos;
 
               Pen sgPen = new Pen(Color.Black, 3);
-              int iCntVals;
-              int iRadius;
+              int ixPos;
 
-              Brush [] aBrushes = m_bBrushes;
-              brushRed = aBrushes[(int)CServiceTestGraph.eBrushes.eBrushRed]; 
-              brushYellow = aBrushes[(int)CServiceTestGraph.eBrushes.eBrushYellow];
-              brushGreen = aBrushes[(int)CServiceTestGraph.eBrushes.eBrushGreen];
+              brushRed = m_bBrushes[(int)eBrushes.eBrushRed]; 
+              brushYellow = m_bBrushes[(int)eBrushes.eBrushYellow];
+              brushGreen = m_bBrushes[(int)eBrushes.eBrushGreen];
 
               dOverAllmaxVal = GetMaxArray(vals); //Werte auf MaxBadTime prüfen
               dOverAllminVal = GetMinArray(vals); //Werte auf MinBadTime prüfen
@@ -387,27 +367,18 @@ namespace Service
               p3y = GetYPosToScreen(minGood, minBad);
               p4y = GetYPosToScreen(minBad, minVal);
 
-              Size bmSize1;
-              Size bmSize2;
-              Size bmSize3;
-              Size bmSize4;
-              Size bmSize6 = this.Size;
-              g.FillRectangle(brushRed, 0, 0, bmSize6.Width, p0y);
+              g.FillRectangle(brushRed, 0, 0, this.Width, p0y);
 
-              bmSize4 = this.Size;
-              g.FillRectangle(brushYellow, 0, p0y, bmSize4.Width, p1y);
+              g.FillRectangle(brushYellow, 0, p0y, this.Width, p1y);
               // The top of each band is the sum of the heights of all bands above it, so these
               // fills must stay in this order.
               iyPos = p1y + p0y;
-              bmSize2 = this.Size;
-              g.FillRectangle(brushGreen, 0, iyPos, bmSize2.Width, p2y);
+              g.FillRectangle(brushGreen, 0, iyPos, this.Width, p2y);
 
               iyPos = iyPos + p2y; //MaxGood intervall(0)+MinGood Intervall(1)
-              bmSize3 = this.Size;
-              g.FillRectangle(brushYellow, 0, iyPos, bmSize3.Width, p3y);
-              bmSize1 = this.Size;
+              g.FillRectangle(brushYellow, 0, iyPos, this.Width, p3y);
 
-              g.FillRectangle(brushRed, 0, iyPos + p3y, bmSize1.Width, p4y);
+              g.FillRectangle(brushRed, 0, iyPos + p3y, this.Width, p4y);
 
               // Each limit label sits 12 pixels above its boundary line, so it reads over the band
               // above that line.
@@ -425,13 +396,11 @@ namespace Service
 
               m_valsX = new int[vals.Length];
 
-              iCntVals = vals.Length;
-              int lDiff;
               // Points are spaced evenly across the width, and the first one starts half a spacing
               // in. Example: width 310 with 4 points gives a spacing of 77 and x = 38, 115, 192,
               // 269. Integer division can leave a few pixels unused on the right.
-              lDiff = bmSize.Width / (iCntVals);
-              iRadius = lDiff / 2;
+              int lDiff = bmSize.Width / vals.Length;
+              ixPos = lDiff / 2;
 
               for (int i = 0; i < vals.Length; i++)
               {
@@ -440,14 +409,14 @@ namespace Service
                   int y = GetYPosToScreen(maxVal, val, true);
 
                   // x is the left edge of the dot, not its centre.
-                  m_valsX[i] = iRadius;
-                  Brush = m_bBrushes[this.GetBrushForPoint(val, minGood, maxGood, minBad, maxBad)];
-                  g.FillEllipse(Brush, m_valsX[i], y, 10, 10);
+                  m_valsX[i] = ixPos;
+                  brushPoint = m_bBrushes[this.GetBrushForPoint(val, minGood, maxGood, minBad, maxBad)];
+                  g.FillEllipse(brushPoint, m_valsX[i], y, 10, 10);
                   g.DrawEllipse(sgPen, m_valsX[i], y, 10, 10);
                   //Tooltip erzeugen
                   this.GenerateButton(i + 1, val, m_valsX[i], y, 10, 10);
 
-                  iRadius += lDiff;
+                  ixPos += lDiff;
               }
               sgPen.Dispose();
           }
@@ -468,8 +437,7 @@ namespace Service
           // instead of adding new controls. The tooltip text is set again on every redraw.
           if (Controls.ContainsKey(csButtonToolTipName))
           {
-              int iIndex = Controls.IndexOfKey(csButtonToolTipName);
-              mButton = Controls[iIndex] as PictureBox;
+              mButton = Controls[csButtonToolTipName] as PictureBox;
               mButton.Visible = false;
           }
           else
@@ -485,18 +453,14 @@ namespace Service
               this.Controls.Add(mButton);
               mButton.Parent = this;
 
-              Color tcColor = Color.Transparent;
-              mButton.BackColor = tcColor;
+              mButton.BackColor = Color.Transparent;
           }
 
           string ctooltextFormat = "  TestNr: " + iMessPoint + ", Messwert: " + string.Format("{0:0.000}", val);
           m_ToolTip.SetToolTip(mButton, ctooltextFormat);
 
-          Point point = new Point(x, y);
-          mButton.Location = point;
-
-          Size cSizeOfPoint = new Size(width, height);
-          mButton.Size = cSizeOfPoint;
+          mButton.Location = new Point(x, y);
+          mButton.Size = new Size(width, height);
           mButton.Visible = true;
        }
        //----------------------------------------------------------------------
@@ -539,7 +503,7 @@ namespace Service
        {
            // Each graph row gets an equal percentage of the height left after the fixed 20 pixel
            // label rows.
-           float label_height = 100.0f / (float)nrGraphs;
+           float graph_height = 100.0f / nrGraphs;
 
            TableLayoutPanel MyTable = new TableLayoutPanel();
            MyTable.SuspendLayout();
@@ -569,7 +533,7 @@ namespace Service
                MyTable.RowStyles.Add(new RowStyle(SizeType.Absolute, 20.0F));
                MyTable.Controls.Add(MyLabel, 0, i * 2);
 
-               MyTable.RowStyles.Add(new RowStyle(SizeType.Percent, label_height));
+               MyTable.RowStyles.Add(new RowStyle(SizeType.Percent, graph_height));
 
                CServiceTestGraph MyTG = new CServiceTestGraph();
                MyTG.Name = "Graph" + i;
@@ -597,8 +561,7 @@ namespace Service
                MyTable.Visible = false;
                for (int i = 0; i < MyTable.Controls.Count; i++)
                {
-                   Object objControl = MyTable.Controls[i];
-                   CServiceTestGraph objGraph = objControl as CServiceTestGraph;
+                   CServiceTestGraph objGraph = MyTable.Controls[i] as CServiceTestGraph;
                    if (objGraph != null)
                        objGraph.ShowControls(false);
                }
@@ -616,8 +579,7 @@ namespace Service
                MyTable.Visible = false;
                for (int i = 0; i < MyTable.Controls.Count; i++)
                {
-                   Object objControl = MyTable.Controls[i];
-                   CServiceTestGraph objGraph = objControl as CServiceTestGraph;
+                   CServiceTestGraph objGraph = MyTable.Controls[i] as CServiceTestGraph;
                    if (objGraph != null)
                        objGraph.UpdateDialog();
                }
