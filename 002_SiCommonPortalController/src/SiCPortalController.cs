@@ -4,11 +4,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography;
 using System.Threading.Tasks;
 using SiCommonPortalController.OwnStepMenuItems;
 using SiCommonPortalInterface;
-using System.Windows.Threading;
 
 namespace SiCommonPortalController
 {
