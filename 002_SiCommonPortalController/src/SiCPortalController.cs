@@ -52,16 +52,14 @@ namespace SiCommonPortalController
                 // The Cerec Connect settings path is tried first. If it holds no WebServiceURL the
                 // path falls back to InLab, so basePath is a shared static that later calls can
                 // overwrite again.
-                string url = SiCPortalRegistryHelper.GetConfigString(SiCPortalRegistryHelper.SiERegistryScope.System, portalClientAssemblyFolder, "WebServiceURL");
+                string url = SiCPortalRegistryHelper.GetConfigString(SiCPortalRegistryHelper.SiERegistryScope.System, registryConnectPath, "WebServiceURL");
                 if(string.IsNullOrEmpty(url))
                 {
                     SiCPortalRegistryHelper.basePath = @"Software/EVVOVIK Dental Systems/CADCAM/InLab/Settings/";
                 }
 
-                bool debuggerIsAttached = false;
-                debuggerIsAttached = Debugger.IsAttached;
                 // The date/time client is only started when no debugger is attached.
-                if (!debuggerIsAttached)
+                if (!Debugger.IsAttached)
                 {
                     SiCPortalLogger.Instance.Debug("PortalClient will be loaded");
                     startDateTimeClient(productInfo);
@@ -107,13 +105,11 @@ namespace SiCommonPortalController
             try
             {
                 portalClient.Initialize(controlData, environmentData, Guid.Empty, null);
-                SiCPortalDateTimeData dateTimeData = new SiCPortalDateTimeData();
                 // The handler is attached after Initialize but before StartAsync, so a SetDateTime
                 // raised inside Initialize itself would not be seen.
                 portalClient.SetDateTime += (SiCommonPortalInterface.SiEPortalDateTimeMessage message, SiCPortalDateTimeData data) =>
                 {
-                    dateTimeData = data;
-                    SiCPortalLogger.Instance.Info(string.Format("DateTime service client started at {0} (UTC)", dateTimeData.dateTimeUTC));
+                    SiCPortalLogger.Instance.Info(string.Format("DateTime service client started at {0} (UTC)", data.dateTimeUTC));
                 };
                 portalClient.StartAsync(null, null, null);
             }
@@ -255,8 +251,7 @@ namespace SiCommonPortalController
 
         private SiCPortalClientData getRunningPortalClient(SiEPortalClientType type)
         {
-            SiCPortalClientData result = portalClientList.FirstOrDefault(c => c.ClientType == type);
-            return result;
+            return portalClientList.FirstOrDefault(c => c.ClientType == type);
         }
 
         /// <summary>
@@ -327,7 +322,7 @@ namespace SiCommonPortalController
                         {
                             SiCPortalRegistryHelper.basePath = @"Software/EVVOVIK Dental Systems/CADCAM/Cerec Connect/Settings/";
                         }
-                        else if ((clientType == SiEPortalClientType.Template))
+                        else if (clientType == SiEPortalClientType.Template)
                         {
                             SiCPortalRegistryHelper.basePath = @"Software/EVVOVIK Dental Systems/CADCAM/InLab/Settings/";
                         }
@@ -482,11 +477,11 @@ namespace SiCommonPortalController
         /// </summary>
         public void CaseStatusChanged(SiEPortalCaseStatus status)
         {
-            SiCPortalClientData planningClient = getRunningPortalClient(SiEPortalClientType.Template);
-            if (planningClient != null)
+            SiCPortalClientData templateClient = getRunningPortalClient(SiEPortalClientType.Template);
+            if (templateClient != null)
             {
                 // This throws if the Template entry exists without a PortalClient.
-                planningClient.PortalClient.CaseStatusChanged(status);
+                templateClient.PortalClient.CaseStatusChanged(status);
             }      
             caseStatus = status;
         }
@@ -494,7 +489,7 @@ namespace SiCommonPortalController
 
         public event Action<SiEPortalReceiveOrderMessage, string, string, string> OnSendReceiveOrderMessageResponse;
 
-public void DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage message, string portalClientId, string fileName, string orderNumber = null)
+        public void DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage message, string portalClientId, string fileName, string orderNumber = null)
         {
             SiCPortalLogger.Instance.EnterCall("Start to Core: ReceiveOrderMessage " + message.ToString() + " " + fileName);
             OnSendReceiveOrderMessageResponse?.Invoke(message, portalClientId, fileName, orderNumber);
@@ -547,6 +542,6 @@ public void DoSendReceiveOrderMessage(SiEPortalReceiveOrderMessage message, stri
             }
             SiCPortalLogger.Instance.LeaveCall("Start to Core: ReceiveOrderMessage Preview3DModel  " + fileNameRestoration);
         }
-    }
         #endregion
+    }
 }
