@@ -177,15 +177,8 @@ namespace Service
             m_BitmapName = fileName;
           }
 
-          try
-          {
-              bm.Save(m_BitmapName);
-          }
-          catch (Exception)
-          {
-              // A failed save is passed on, so the caller never loads an empty file.
-              throw;
-          }
+          // A failed save is passed on, so the caller never loads an empty file.
+          bm.Save(m_BitmapName);
 
           return m_BitmapName;
        }
